@@ -279,7 +279,7 @@ namespace B2CGraphClientCore
 
             string api = "/applications/";
             var response = await CallGraphApi<string>(api, false, HttpMethod.Get);
-            return null;
+            return response;
         }
 
         #region Auxiliares
