@@ -57,10 +57,9 @@ app.MapPost("/{tenant}/users", async (HttpRequest request) =>
 
 app.MapMethods("/{tenant}/users/{id}", new[] { "PATCH" }, async (string id, HttpRequest request) =>
 {
-    var changes = JObject.Parse(await new StreamReader(request.Body).ReadToEndAsync());
     if (Find(users, id) is not JObject user)
         return NotFound(id);
-    user.Merge(changes, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+    user.Merge(JObject.Parse(await new StreamReader(request.Body).ReadToEndAsync()), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
     return Results.NoContent();
 });
 
