@@ -103,13 +103,13 @@ namespace B2CGraphClientCore
         {
             // By default backend service returns only 100 results.
             // Implement paging https://developer.microsoft.com/en-us/graph/docs/concepts/paging if there is a need for more
-            string api = "/users";
+            string api = "/users" + (string.IsNullOrEmpty(query) ? "" : "?" + query);
 
             ResultadoList resultado = await CallGraphApi<ResultadoList>(api, true, HttpMethod.Get);
 
             var objRetorno = resultado.value.ToList().ConvertAll(r => ConvertToResult(r));
 
-            var json = JsonConvert.SerializeObject(resultado.value.LongCount());
+            var json = JsonConvert.SerializeObject(objRetorno);
 
             return json;
         }
@@ -277,7 +277,7 @@ namespace B2CGraphClientCore
         public async Task<string> GetApplications(string query)
         {
 
-            string api = "/applications/";
+            string api = "/applications/" + (string.IsNullOrEmpty(query) ? "" : "?" + query);
             var response = await CallGraphApi<string>(api, false, HttpMethod.Get);
             return response;
         }

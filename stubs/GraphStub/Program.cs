@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json.Linq;
 
 var tenant = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "tenant.json")));
@@ -43,7 +44,8 @@ app.MapPost("/{tenant}/oauth2/v2.0/token", () =>
     return Json(new JObject { ["token_type"] = "Bearer", ["expires_in"] = 3599, ["access_token"] = token });
 });
 
-app.MapGet("/{tenant}/users", () => Json(new JObject { ["value"] = users }));
+// $top: at most that many, as Graph's first page
+app.MapGet("/{tenant}/users", ([FromQuery(Name = "$top")] int? top) => Json(new JObject { ["value"] = new JArray(users.Take(top ?? users.Count)) }));
 
 app.MapGet("/{tenant}/users/{id}", (string id) => Find(users, id) is JObject user ? Json(user) : NotFound(id));
 
@@ -71,8 +73,8 @@ app.MapDelete("/{tenant}/users/{id}", (string id) =>
     return Results.NoContent();
 });
 
-app.MapGet("/{tenant}/applications", () =>
-    Json(new JObject { ["value"] = new JArray(applications.Select(a => new JObject(((JObject)a).Properties().Where(p => p.Name != "extensionProperties")))) }));
+app.MapGet("/{tenant}/applications", ([FromQuery(Name = "$top")] int? top) =>
+    Json(new JObject { ["value"] = new JArray(applications.Take(top ?? applications.Count).Select(a => new JObject(((JObject)a).Properties().Where(p => p.Name != "extensionProperties")))) }));
 
 app.MapGet("/{tenant}/applications/{id}/extensionProperties", (string id) =>
     Find(applications, id) is JObject application ? Json(new JObject { ["value"] = application["extensionProperties"] }) : NotFound(id));

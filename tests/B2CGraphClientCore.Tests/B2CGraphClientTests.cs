@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -16,6 +18,8 @@ namespace B2CGraphClientCore.Tests
             var json = await service.CreateUser("{'displayName':'" + displayName + "','identities':[{'signInType':'emailAddress','issuer':'tenant.example','issuerAssignedId':'new@tenant.example'}],'extension_B2C_EXTENSIONS_APP_ID_rolTms':'21'}");
             return (string)JObject.Parse(json)["id"];
         }
+
+        async Task<int> CountUsers(string query = null) => JArray.Parse(await service.GetAllUsers(query)).Count;
 
         [Fact]
         public async Task SaveUsersReport_WritesNumberedRowsByDisplayName()
@@ -46,13 +50,16 @@ namespace B2CGraphClientCore.Tests
         }
 
         [Fact]
-        public async Task GetAllUsers_CountsTheUsers()
+        public async Task GetAllUsers_ReturnsTheUsersTheQueryAsksFor()
         {
-            var before = int.Parse(await service.GetAllUsers(null));
+            var before = await CountUsers();
 
             await CreateSampleUser("Counted User");
 
-            Assert.Equal(before + 1, int.Parse(await service.GetAllUsers(null)));
+            var users = JsonConvert.DeserializeObject<List<CountRetInfo>>(await service.GetAllUsers(null));
+            Assert.Equal(before + 1, users.Count);
+            Assert.Equal("jperez", users.Single(user => user.displayName == "Juan Perez").login1);
+            Assert.Equal(1, await CountUsers("$top=1"));
         }
 
         [Fact]
@@ -69,12 +76,12 @@ namespace B2CGraphClientCore.Tests
         [Fact]
         public async Task CreateUserList_CreatesEveryUser()
         {
-            var before = int.Parse(await service.GetAllUsers(null));
+            var before = await CountUsers();
 
             var json = await service.CreateUserList(new[] { new { displayName = "First Listed" }, new { displayName = "Second Listed" } });
 
             Assert.Equal("Second Listed", (string)JObject.Parse(json)["displayName"]);
-            Assert.Equal(before + 2, int.Parse(await service.GetAllUsers(null)));
+            Assert.Equal(before + 2, await CountUsers());
         }
 
         [Fact]
@@ -108,11 +115,12 @@ namespace B2CGraphClientCore.Tests
         }
 
         [Fact]
-        public async Task GetApplications_ReturnsTheApplications()
+        public async Task GetApplications_ReturnsTheApplicationsTheQueryAsksFor()
         {
             var json = await service.GetApplications(string.Empty);
 
             Assert.Equal("b2c-extensions-app", (string)JObject.Parse(json)["value"][0]["displayName"]);
+            Assert.Single(JObject.Parse(await service.GetApplications("$top=1"))["value"]);
         }
     }
 }
