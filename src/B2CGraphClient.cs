@@ -69,8 +69,8 @@ namespace B2CGraphClientCore
 
             if (esLista)
             {
-                ResultadoList singleUser = JsonConvert.DeserializeObject<ResultadoList>(szRetorno);
-                return (T)(object)singleUser;
+                ResultadoList userList = JsonConvert.DeserializeObject<ResultadoList>(szRetorno);
+                return (T)(object)userList;
             }
             else
             {
