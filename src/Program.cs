@@ -34,9 +34,9 @@ namespace B2CGraphClientCore
 
                 await service.SaveUsersReport(@"tenant_user_info.txt");
 
-                var objecId = await service.GetExtensions("EXTENSIONS_APP_OBJECT_ID");
+                var extensionId = await service.GetExtensions("EXTENSIONS_APP_OBJECT_ID");
 
-                var objecId2 = await service.GetApplications(string.Empty);
+                var applications = await service.GetApplications(string.Empty);
 
                 /*
                * GET USER
