@@ -75,8 +75,7 @@ namespace B2CGraphClientCore
                 foreach (var it in listResult)
                     ConsoleInfo("Objeto creado: " + it.Key + ": " + it.Value);
 
-                var detalle = "";
-                ConsoleInfo(detalle);
+                ConsoleInfo("");
 
                 Console.ReadKey();
             }
